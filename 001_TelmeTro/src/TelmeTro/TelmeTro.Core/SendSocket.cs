@@ -50,7 +50,7 @@ namespace TelmeTro
             catch (SocketException se)
             {
                 pByteOut = null;
-                return $"Erro : {se.ErrorCode}";
+                return $"Erro : {(int)se.SocketErrorCode}";
             }
         }
     }

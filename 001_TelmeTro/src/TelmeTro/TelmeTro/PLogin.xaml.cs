@@ -4,7 +4,7 @@ namespace TelmeTro
     using System.Net;
     using System.IO;
     using System.Threading.Tasks;
-    using TelmeTro.Classes.TiposRequisicoes;
+    using static TelmeTro.Classes.TiposRequisicoes;
     using Xamarin.Essentials;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;

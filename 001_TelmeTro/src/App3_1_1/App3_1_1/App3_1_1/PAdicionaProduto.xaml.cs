@@ -92,7 +92,7 @@ namespace TelmeTro
 
         private void EntQtd_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (decimal.TryParse(EntQtd.Text , out decimal dQTD))
+            if (decimal.TryParse(EntQtd.Text.Replace('.', ','), out decimal dQTD))
             {
                 if (dQTD <= 1000)
                 {

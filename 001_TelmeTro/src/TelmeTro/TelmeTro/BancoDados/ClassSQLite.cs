@@ -66,7 +66,7 @@ namespace TelmeTro.BancoDados
             private int id;
 
             [PrimaryKey, AutoIncrement, Column("Id")]
-            public int Id { set { id = value; } }
+            public int Id { get { return id; } set { id = value; } }
 
             [Column("IpServidor")]
             public string IpServidor { get; set; }

@@ -10,25 +10,10 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using static TelmeTro.Classes.TiposRequisicoes;
 
 namespace ServidorTelmeTro
 {
-    // The request types, by name or by number, as the app sends them.
-    public enum Requisicoes
-    {
-        GetListaVendedores = 0,
-        GetListaGrupos = 1,
-        GetListaDeMesas = 2,
-        GetItensMesa = 3,
-        InsertVariosItensMesa = 4,
-        InsertItensMesa = 5,
-        Login = 6,
-        GetListaProdutos = 7,
-        GetImagemProd = 8,
-        GetExistImagem = 9,
-        Configuracao = 10
-    }
-
     public class Item
     {
         public int Mesa;

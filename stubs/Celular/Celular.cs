@@ -72,6 +72,10 @@ namespace Celular
                 candidatos = candidatos.OfType<ListView>().Where(l => !l.InputTransparent && l.Itens.Count >= iLinha)
                     .SelectMany(l => Visiveis(l.Linhas.ElementAt(iLinha - 1)));
             }
+            else if (p[0] == "tap" && p.Length > 2)
+            {
+                sNome = p[1] + " " + p[2];
+            }
 
             Element elemento = candidatos.FirstOrDefault(e => e.StyleId == sNome || (e as Button)?.Text == sNome);
             sAviso = "";

@@ -116,11 +116,10 @@ namespace Xamarin.Forms
             get { return text; }
             set
             {
-                string sAntigo = text;
-                if (sAntigo != value)
+                if (text != value)
                 {
                     text = value;
-                    TextChanged?.Invoke(this, new TextChangedEventArgs(sAntigo, value));
+                    TextChanged?.Invoke(this, new TextChangedEventArgs());
                 }
             }
         }
@@ -301,14 +300,6 @@ namespace Xamarin.Forms
 
     public class TextChangedEventArgs : EventArgs
     {
-        public TextChangedEventArgs(string oldTextValue, string newTextValue)
-        {
-            OldTextValue = oldTextValue;
-            NewTextValue = newTextValue;
-        }
-
-        public string OldTextValue { get; }
-        public string NewTextValue { get; }
     }
 
     public class CheckedChangedEventArgs : EventArgs

@@ -13,7 +13,6 @@ namespace Xamarin.Forms.Xaml
 {
     public enum XamlCompilationOptions
     {
-        Skip = 1,
         Compile = 2
     }
 
@@ -22,10 +21,7 @@ namespace Xamarin.Forms.Xaml
     {
         public XamlCompilationAttribute(XamlCompilationOptions xamlCompilationOptions)
         {
-            XamlCompilationOptions = xamlCompilationOptions;
         }
-
-        public XamlCompilationOptions XamlCompilationOptions { get; set; }
     }
 
     public static class Extensions

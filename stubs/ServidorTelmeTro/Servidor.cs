@@ -1,5 +1,5 @@
 // Replacement for the restaurant's TelmeTro server, which can't be had here: listens on 127.0.0.1,
-// port 211, answers one request per connection from its data file and the orders sent to it, and
+// port 211 or the one given, answers one request per connection from its data file and the orders sent to it, and
 // closes the connection. Money and quantities are answered the pt-BR way ("12,50").
 using System;
 using System.Collections.Generic;
@@ -62,9 +62,9 @@ namespace ServidorTelmeTro
             }
         }
 
-        public void Inicia()
+        public void Inicia(int pPorta = 211)
         {
-            listener = new TcpListener(IPAddress.Loopback, 211);
+            listener = new TcpListener(IPAddress.Loopback, pPorta);
             listener.Start();
             new Thread(Atende) { IsBackground = true }.Start();
         }

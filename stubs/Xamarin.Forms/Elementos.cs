@@ -214,7 +214,17 @@ namespace Xamarin.Forms
         public IEnumerable ItemsSource
         {
             get { return itemsSource; }
-            set { itemsSource = value; Itens = value?.Cast<object>().ToList() ?? new List<object>(); }
+            set
+            {
+                bool bSelecionadoNaLista = Itens.Contains(selectedItem);
+                itemsSource = value;
+                Itens = value?.Cast<object>().ToList() ?? new List<object>();
+                // A selected row that the new source doesn't hold is no longer selected.
+                if (bSelecionadoNaLista && !Itens.Contains(selectedItem))
+                {
+                    SelectedItem = null;
+                }
+            }
         }
 
         // The rows, each built from ItemTemplate with its item as BindingContext.

@@ -21,15 +21,21 @@ namespace TelmeTro.Tests
         [Fact]
         public void J2_ConfiguracaoSalvaEOProximoInicioLe()
         {
-            using (Apoio.Servidor())
+            using (var servidor = Apoio.Servidor())
             {
                 var celular = Apoio.Telefone();
-                string sTela = celular.Executa("tap ...", Apoio.SenhaTecnico(), "type EntPorta 212", "check ChkMesaUnica", "type EntNumeroMesa 7", "tap BtnSalvar");
+                string sTela = celular.Executa("tap ...", Apoio.SenhaTecnico(), "type EntPorta 212", "check ChkMesaUnica", "type EntNumeroMesa 12", "tap BtnSalvar");
 
                 Assert.StartsWith("== PPageInicialMesaUnica", sTela);
                 ClassSQLite.Config config = new ClassSQLite().VerificaExists();
-                Assert.Equal(("127.0.0.1", "212", true, 7), (config.IpServidor, config.PortaServidor, config.MesaUnica, config.NumeroMesa));
-                Assert.StartsWith("== PPageInicialMesaUnica", new Celular.Celular().Tela);
+                Assert.Equal(("127.0.0.1", "212", true, 12), (config.IpServidor, config.PortaServidor, config.MesaUnica, config.NumeroMesa));
+
+                // The server on the saved port is the one that answers.
+                servidor.Dispose();
+                servidor.Inicia(212);
+                celular = new Celular.Celular();
+                Assert.StartsWith("== PPageInicialMesaUnica", celular.Tela);
+                Assert.Contains("PICANHA", celular.Executa("tap BtnIniciarAtend"));
             }
         }
 
@@ -38,12 +44,19 @@ namespace TelmeTro.Tests
         {
             using (Apoio.Servidor())
             {
-                string sTela = Apoio.Telefone().Executa("tap RefreshDados");
+                var celular = Apoio.Telefone();
+                string sTela = celular.Executa("tap RefreshDados");
 
                 Assert.Contains("Label LbStatus: Comunicação feita com Sucesso !", sTela);
                 Assert.Contains("   1) 1-JOAO\n   2) 2-MARIA\n", sTela);
                 Assert.DoesNotContain(">>", sTela);
                 Assert.DoesNotContain("ProgressBar", sTela);
+
+                // With internet but no update host, the login page still loads the waiters.
+                sTela = celular.Executa("network internet", "tap ...", "errada", "Ok");
+                celular.Executa("network local");
+                Assert.DoesNotContain("!!", sTela);
+                Assert.Contains("   1) 1-JOAO\n   2) 2-MARIA\n", sTela);
             }
         }
 
@@ -129,14 +142,20 @@ namespace TelmeTro.Tests
             {
                 var celular = Apoio.Telefone();
                 celular.EntraNaMesa(1);
-                string sTela = celular.Executa("tap BtnMais", "select ListGrupos 1", "select ListProdutos 1", "type EntQtd 1.5", "tap Limao", "tap Limpar", "tap Gelo");
+                string sTela = celular.Executa("tap BtnMais", "select ListGrupos 1", "select ListProdutos 1", "type EntQtd 1.5", "tap Limao", "tap Limpar", "type edtObs sem|casca ", "tap Gelo");
                 Assert.Contains("Valor Total R$ : 7,50", sTela);
-                Assert.Contains("Editor edtObs: \"Gelo \"", sTela);
+                Assert.Contains("Editor edtObs: \"sem|casca Gelo \"", sTela);
 
+                // The server down: the order is not sent, and stays to be sent again.
+                servidor.Dispose();
                 sTela = celular.Executa("tap BtnAdicionar", "Ok", "tap BtnVoltar", "tap BtnFinaliza", "Enviar Pedido");
+                Assert.Contains(">> Erro ! Algo errado no envio do pedido. [Ok]", sTela);
+
+                servidor.Inicia();
+                sTela = celular.Executa("Ok", "tap BtnFinaliza", "Enviar Pedido");
                 Assert.Contains(">> Sucesso ! Codigo para retirada : 0001", sTela);
                 var item = servidor.Itens.Last();
-                Assert.Equal((1, 10, 1.5m, "Gelo "), (item.Mesa, item.Produto, item.Quantidade, item.Observacao));
+                Assert.Equal((1, 10, 1.5m, "sem casca Gelo ", ""), (item.Mesa, item.Produto, item.Quantidade, item.Observacao, item.MesaEntrega));
 
                 sTela = celular.Executa("Ok");
                 Assert.Contains("  1) REFRIGERANTE LATA | Quantidade : 1,5 | R$ : 5,00 | Total : R$ 7,50\n", sTela);
@@ -156,6 +175,7 @@ namespace TelmeTro.Tests
 
                 sTela = celular.Executa("select ListaConferencia 1", "Sim");
                 Assert.DoesNotContain("SUCO", sTela);
+                Assert.DoesNotContain(">>", sTela);
 
                 Assert.Contains("Codigo para retirada : 0001", celular.Executa("tap BtnConfirmarPedido", "Enviar pedido"));
                 Assert.Equal(new[] { 10 }, servidor.Itens.Where(i => i.Mesa == 1).Select(i => i.Produto));

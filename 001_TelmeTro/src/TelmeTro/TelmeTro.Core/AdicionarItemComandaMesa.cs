@@ -44,7 +44,7 @@ namespace TelmeTro.Classes
 
                 for (int i = 0; i < listaItens.Count; i++)
                 {
-                    var observacao = listaItens[i].Observacao ?? "";
+                    var observacao = (listaItens[i].Observacao ?? "").Replace('|', ' ').Replace('#', ' ');
                     strParamenvia = strParamenvia + (listaItens[i].CodMesa.ToString() + "|" +
                                                     listaItens[i].CodProduto.ToString() + "|" +
                                                     listaItens[i].CodGarcom.ToString() + "|" +
@@ -69,12 +69,19 @@ namespace TelmeTro.Classes
                     }
 
                     retorno = SendSocket.Send(strParamenvia.TrimEnd('#'), ip, out _, iTotByte);
+                    if (retorno.Contains("Erro :"))
+                    {
+                        retorno = "";
+                    }
                 }
                 catch (Exception)
                 {
                     retorno = "";
                 }
-                LimparLista();
+                if (!string.IsNullOrEmpty(retorno))
+                {
+                    LimparLista();
+                }
             }
             return retorno;
         }

@@ -15,7 +15,7 @@ namespace TelmeTro
 
                 /* Send to Server */
                 IPAddress ipAddress = IPAddress.Parse(pIpServidor);
-                IPEndPoint remoteEP = new IPEndPoint(ipAddress, 211);
+                IPEndPoint remoteEP = new IPEndPoint(ipAddress, int.Parse(new BancoDados.ClassSQLite().VerificaExists().PortaServidor));
                 Socket sender = new Socket(ipAddress.AddressFamily,
                                         SocketType.Stream, ProtocolType.Tcp);
                 sender.Connect(remoteEP);

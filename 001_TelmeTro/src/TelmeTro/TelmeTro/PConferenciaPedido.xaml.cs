@@ -55,6 +55,11 @@ namespace TelmeTro
 
         async void ListaConferencia_ItemSelected(System.Object sender, Xamarin.Forms.SelectedItemChangedEventArgs e)
         {
+            if (e.SelectedItem == null)
+            {
+                return;
+            }
+
             if (adItem.Lista.Count  > 0)
             {
                 var retorno = await DisplayActionSheet("Deseja excluir esse item ?", "Cancelar", null, "Sim", "Não");

@@ -129,7 +129,13 @@ namespace TelmeTro
 
         private async void ContentPage_Appearing(object sender, EventArgs e)
         {
-            await VerificaUpdate();
+            try
+            {
+                await VerificaUpdate();
+            }
+            catch (WebException)
+            {
+            }
             await Task.Delay(1000);
             Device.BeginInvokeOnMainThread(async () =>
             {

@@ -105,7 +105,10 @@ namespace TelmeTro
                     actAtv.IsVisible = false;
                     actAtv.IsRunning = false;
 
-                    await Navigation.PopModalAsync();
+                    if (!string.IsNullOrEmpty(sOtempPedido))
+                    {
+                        await Navigation.PopModalAsync();
+                    }
                 }
                 else
                 {

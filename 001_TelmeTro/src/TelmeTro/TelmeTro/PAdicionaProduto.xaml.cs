@@ -23,14 +23,14 @@ namespace TelmeTro
                 iCodProduto = produtos.Cod;
                 iCodMesaComanda = pCodMesaComanda;
                 iCodGarcom = pCodGarcom;
-                iCodEmp = pCodEmp == 0 ? Convert.ToInt16(1) : pCodEmp;
-                iNumPedido = pNumPedido == 0 ? Convert.ToInt16(1 ): pNumPedido;
+                iCodEmp = pCodEmp == 0 ? 1 : pCodEmp;
+                iNumPedido = pNumPedido == 0 ? 1 : pNumPedido;
                 dVlrUnitario = produtos.Valor;
                 sNomeProd = produtos.Nome;
                 adOk = adicionarItemComandaMesa;
 
                 lbCodProduto.Text = "Codigo : " + iCodProduto.ToString().PadLeft(6, '0');
-                lbNomeProd.Text = "Descrição : " + produtos.Nome.ToString();
+                lbNomeProd.Text = "Descrição : " + produtos.Nome;
                 lbValor.Text = "Valor Unitário R$ : " + dVlrUnitario.ToString("N2");
                 EntQtd.Text = "1";
             }

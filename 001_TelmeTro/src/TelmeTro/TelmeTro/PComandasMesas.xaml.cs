@@ -31,7 +31,7 @@ namespace TelmeTro
             lList.ItemsSource = (string.IsNullOrEmpty(SearchOk.Text) ?
               MesasComandas.SListaDeMesas
               : from x in MesasComandas.SListaDeMesas
-                where x.Descricao.StartsWith(SearchOk.Text.ToString().PadLeft(6,'0'))
+                where x.Descricao.StartsWith(SearchOk.Text.PadLeft(6,'0'))
                 select x);
         }
 
@@ -41,14 +41,13 @@ namespace TelmeTro
             {
                 bItemSelecionado = true;
 
-                object item = e.SelectedItem;
-                MesasComandas vItemSelecionado = item as MesasComandas;
+                MesasComandas vItemSelecionado = e.SelectedItem as MesasComandas;
 
                 if (vItemSelecionado != null)
                 {
                     // verifica status da mesa
                     ItensMesaComanda.CodMesaComanda = vItemSelecionado.Descricao;
-                    if (vItemSelecionado.Status == "2" | vItemSelecionado.Status == "5")
+                    if (vItemSelecionado.Status == "2" || vItemSelecionado.Status == "5")
                     {
                         await DisplayAlert("Aviso !", "Mesa / Comanda com Status erro porfavor verifique.", "Ok");
                         bItemSelecionado = false;

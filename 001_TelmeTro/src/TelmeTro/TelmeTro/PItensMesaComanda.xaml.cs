@@ -63,14 +63,12 @@ namespace TelmeTro
         {
             BancoDados.ClassSQLite myBanco = new BancoDados.ClassSQLite();
             BancoDados.ClassSQLite.Config oConfig = myBanco.VerificaExists();
-            byte[] aByteRetorno;
-            if (SendSocket.Send("Configuracao|UsaSenhaConf", oConfig.IpServidor, out aByteRetorno, 4096) == "S")
+            if (SendSocket.Send("Configuracao|UsaSenhaConf", oConfig.IpServidor, out _, 4096) == "S")
             {
-                byte[] aByte;
-                var sSenhaConf = SendSocket.Send("Configuracao|SenhaConfirmacao", oConfig.IpServidor, out aByte, 4096) ?? "";
+                var sSenhaConf = SendSocket.Send("Configuracao|SenhaConfirmacao", oConfig.IpServidor, out _, 4096) ?? "";
                 if (!string.IsNullOrEmpty(sSenhaConf))
                 {
-                    string sRetornoCaixaTexto = await DisplayPromptAsync("Confirmação : ", $"Senha confirmação para voltar a lista de Mesas/Comandas.", "Ok", "Cancelar", placeholder: "");
+                    string sRetornoCaixaTexto = await DisplayPromptAsync("Confirmação : ", "Senha confirmação para voltar a lista de Mesas/Comandas.", "Ok", "Cancelar", placeholder: "");
                     if (sSenhaConf == sRetornoCaixaTexto)
                     {
                         await Navigation.PopModalAsync();

@@ -40,11 +40,9 @@ namespace TelmeTro
             {
                 string[] sUsuarios = await Task.Run(() =>
                 {
-                    byte[] bSend;
                     string sListaRequest = Requisicoes.GetListaVendedores.ToString();
 
-                    string[] arrUsuarios = SendSocket.Send(sListaRequest, cfg.IpServidor, out bSend, 4096).Split('|');
-                    return arrUsuarios;
+                    return SendSocket.Send(sListaRequest, cfg.IpServidor, out _, 4096).Split('|');
                 });
 
                 if (sUsuarios != null)
@@ -82,7 +80,7 @@ namespace TelmeTro
             else
                 await Navigation.PushModalAsync(new PConfig());
 
-            PkUsuario.IsEnabled = PkUsuario.Items.Count > 0 ? true : false;
+            PkUsuario.IsEnabled = PkUsuario.Items.Count > 0;
         }
 
         private async void BtnConfig_Clicked(object sender, EventArgs e)
@@ -109,8 +107,7 @@ namespace TelmeTro
                     else
                     {
                         string idusuario = PkUsuario.Items[PkUsuario.SelectedIndex].Split('-')[0];
-                        byte[] bSend;
-                        string[] sRetorno = SendSocket.Send("Login|" + PkUsuario.Items[PkUsuario.SelectedIndex] + "|" + EntSenha.Text + "|" + idusuario + "|1", cfg.IpServidor, out bSend, 4096).Split('|');
+                        string[] sRetorno = SendSocket.Send("Login|" + PkUsuario.Items[PkUsuario.SelectedIndex] + "|" + EntSenha.Text + "|" + idusuario + "|1", cfg.IpServidor, out _, 4096).Split('|');
 
                         if (sRetorno[0].Contains("Sucesso"))
                         {
@@ -189,7 +186,7 @@ namespace TelmeTro
         {
             using (var webClient = new WebClient())
             {
-                webClient.DownloadProgressChanged += (s, e) => pBar.Progress = (e.ProgressPercentage) / 100.00;
+                webClient.DownloadProgressChanged += (s, e) => pBar.Progress = e.ProgressPercentage / 100.00;
 
                 string sNomeArquivoCache = Path.Combine(Xamarin.Essentials.FileSystem.CacheDirectory, Path.GetFileName(pLinkDownload));
 

@@ -26,7 +26,6 @@ namespace TelmeTro
                 ListProdutos.ItemsSource = ListProdutosNovo;
                 sCodVendedor = pCodVendedor;
                 iCodMesaComanda = pCodMesaComanda;
-                bool bUsaImagem = produtos.UsaImagem; //Usar imagens.
             }
 
             SearchOk.SearchButtonPressed += SearchOk_SearchButtonPressed; 

@@ -27,7 +27,7 @@ namespace TelmeTro
                 int bytesRec = 0;
                 while (bytesRec < bytes.Length)
                 {
-                    int received = sender.Receive(bytes, bytesRec, -bytesRec + bytes.Length, SocketFlags.None);
+                    int received = sender.Receive(bytes, bytesRec, bytes.Length - bytesRec, SocketFlags.None);
                     if (received == 0)
                         break;
                     bytesRec += received;

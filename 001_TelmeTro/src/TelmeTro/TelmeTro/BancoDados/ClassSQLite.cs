@@ -8,7 +8,7 @@ namespace TelmeTro.BancoDados
     {
         readonly SQLiteConnection sQLiteConnection = new SQLiteConnection(sLocalBanco);
 
-        static readonly string sLocalBanco = $"{((Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)))}/Banco_TelmeTro.db3";
+        static readonly string sLocalBanco = $"{Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)}/Banco_TelmeTro.db3";
 
         public void InsereDadosConfig(string pIpServidor, string pPorta, bool pMesaUnica, int pNumeroMesa)
         {
@@ -63,10 +63,8 @@ namespace TelmeTro.BancoDados
         [Table("Config")]
         public class Config
         {
-            private int id;
-
             [PrimaryKey, AutoIncrement, Column("Id")]
-            public int Id { get { return id; } set { id = value; } }
+            public int Id { get; set; }
 
             [Column("IpServidor")]
             public string IpServidor { get; set; }

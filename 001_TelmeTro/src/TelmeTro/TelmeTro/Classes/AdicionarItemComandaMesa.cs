@@ -34,7 +34,7 @@ namespace TelmeTro.Classes
         public string EnviaPedido(string pNumMesaEntrega = "")
         {
             string retorno = "";
-            string strParamenvia = $"{((int)TiposRequisicoes.Requisicoes.InsertVariosItensMesa).ToString()}#";
+            string strParamenvia = $"{(int)TiposRequisicoes.Requisicoes.InsertVariosItensMesa}#";
             
             if(listaItens.Count > 0)
             {

@@ -14,7 +14,7 @@ namespace TelmeTro.Classes
             // recupera o ip do servidor
             ClassSQLite dadosBanco = new ClassSQLite();
 
-            string[] lista = SendSocket.Send($"{((int)TiposRequisicoes.Requisicoes.GetListaGrupos).ToString()}", dadosBanco.VerificaExists().IpServidor, out _).Split('|');
+            string[] lista = SendSocket.Send($"{(int)TiposRequisicoes.Requisicoes.GetListaGrupos}", dadosBanco.VerificaExists().IpServidor, out _).Split('|');
 
             List<GruposProdutos> gruposProdutos = new List<GruposProdutos>();
 

@@ -23,7 +23,7 @@ namespace TelmeTro.Classes
             {
                 ClassSQLite dadosBanco = new ClassSQLite();
 
-                string[] lista = SendSocket.Send($"{((int)TiposRequisicoes.Requisicoes.GetItensMesa)}|{CodMesaComanda}", dadosBanco.VerificaExists().IpServidor, out _).Split('|');
+                string[] lista = SendSocket.Send($"{(int)TiposRequisicoes.Requisicoes.GetItensMesa}|{CodMesaComanda}", dadosBanco.VerificaExists().IpServidor, out _).Split('|');
 
                 if (lista[0].Contains("Erro :"))
                 {

@@ -20,7 +20,7 @@ namespace TelmeTro.Classes
 
             bool UsaImagem = UsaImagemProd();
             
-            string[] lista = SendSocket.Send($"{((int)TiposRequisicoes.Requisicoes.GetListaProdutos).ToString()}|{pGrupo}",
+            string[] lista = SendSocket.Send($"{(int)TiposRequisicoes.Requisicoes.GetListaProdutos}|{pGrupo}",
                                              dadosBanco.VerificaExists().IpServidor,
                                              out _).Split('|');
 
@@ -49,7 +49,7 @@ namespace TelmeTro.Classes
             {
                 try
                 { 
-                    SendSocket.Send($"{((int)TiposRequisicoes.Requisicoes.GetImagemProd)}|{pCodPro}", dadosBanco.VerificaExists().IpServidor, out byte[] bImg, 3000000);
+                    SendSocket.Send($"{(int)TiposRequisicoes.Requisicoes.GetImagemProd}|{pCodPro}", dadosBanco.VerificaExists().IpServidor, out byte[] bImg, 3000000);
                     
                     if (bImg != null)
                     {
@@ -86,12 +86,9 @@ namespace TelmeTro.Classes
             // recupera o ip do servidor
             ClassSQLite dadosBanco = new ClassSQLite();
 
-            byte[] bExist = System.Text.Encoding.UTF8.GetBytes(SendSocket.Send($"{((int)TiposRequisicoes.Requisicoes.GetExistImagem)}|{pCodPro}",
-                                                                               dadosBanco.VerificaExists().IpServidor,
-                                                                               out _)
-                                                               );
-
-            return System.Text.Encoding.UTF8.GetString(bExist) == "S";
+            return SendSocket.Send($"{(int)TiposRequisicoes.Requisicoes.GetExistImagem}|{pCodPro}",
+                                   dadosBanco.VerificaExists().IpServidor,
+                                   out _) == "S";
         }
 
         public bool UsaImagemProd()
@@ -101,7 +98,7 @@ namespace TelmeTro.Classes
 
             bool useImagem = false;
 
-            if (SendSocket.Send($"{((int)TiposRequisicoes.Requisicoes.Configuracao)}|UsaImagemProd",
+            if (SendSocket.Send($"{(int)TiposRequisicoes.Requisicoes.Configuracao}|UsaImagemProd",
                                 dadosBanco.VerificaExists().IpServidor, out _) == "S")
             {
                 useImagem = true;

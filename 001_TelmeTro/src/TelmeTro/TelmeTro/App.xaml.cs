@@ -71,8 +71,8 @@ namespace TelmeTro
 
             for (int i = 0; i < lResposta.Length - 1; i++)
             {
-                string[] post = lResposta[i].Split(';');
-                Descricao = post[0]; Junta = post[1]; Status = post[2];
+                string[] dados = lResposta[i].Split(';');
+                Descricao = dados[0]; Junta = dados[1]; Status = dados[2];
 
                 Dictionary<string, string> statusComanda = new Dictionary<string, string>()
                 {

@@ -12,7 +12,7 @@ namespace TelmeTro
         decimal dVlrUnitario;
         string sNomeProd;
 
-        AdicionarItemComandaMesa adOk;
+        AdicionarItemComandaMesa adPedido;
 
         public PAdicionaProduto(Produtos produtos, int pCodMesaComanda, int pCodGarcom,int pCodEmp, int pNumPedido, AdicionarItemComandaMesa adicionarItemComandaMesa)
         {
@@ -27,7 +27,7 @@ namespace TelmeTro
                 iNumPedido = pNumPedido == 0 ? 1 : pNumPedido;
                 dVlrUnitario = produtos.Valor;
                 sNomeProd = produtos.Nome;
-                adOk = adicionarItemComandaMesa;
+                adPedido = adicionarItemComandaMesa;
 
                 lbCodProduto.Text = "Codigo : " + iCodProduto.ToString().PadLeft(6, '0');
                 lbNomeProd.Text = "Descrição : " + produtos.Nome;
@@ -61,7 +61,7 @@ namespace TelmeTro
                             Observacao = edtObs.Text,
                             NumPedido = iNumPedido
                         };
-                        adOk.AdicionarItem(aitem);
+                        adPedido.AdicionarItem(aitem);
 
                         DisplayAlert("Aviso !", "Adicionado com sucesso !", "Ok");
                         Navigation.PopModalAsync();

@@ -12,10 +12,10 @@ namespace TelmeTro
         private int iCodMesa;
         private AdicionarItemComandaMesa adItem;
 
-		public PConferenciaPedido (int pCodMesaComanda, AdicionarItemComandaMesa adOk)
+		public PConferenciaPedido (int pCodMesaComanda, AdicionarItemComandaMesa adPedido)
 		{
             iCodMesa = pCodMesaComanda;
-            adItem = adOk;
+            adItem = adPedido;
 
             List<AdicionarItemComandaMesa> consLista = new List<AdicionarItemComandaMesa>();
 
@@ -91,7 +91,7 @@ namespace TelmeTro
 
                     if (retorno == "Enviar pedido")
                     {
-                        string bAdicionado = "";
+                        string sCodRetirada = "";
 
                         if (MesasComandas.MesaOuComanda() == "Comanda")
                         {
@@ -99,17 +99,17 @@ namespace TelmeTro
 
                             if (!string.IsNullOrEmpty(strResult))
                             {
-                                bAdicionado = adItem.EnviaPedido(strResult);
+                                sCodRetirada = adItem.EnviaPedido(strResult);
                             }
                         }
                         else
                         {
-                            bAdicionado = adItem.EnviaPedido("");
+                            sCodRetirada = adItem.EnviaPedido("");
                         }
 
-                        if (!string.IsNullOrEmpty(bAdicionado))
+                        if (!string.IsNullOrEmpty(sCodRetirada))
                         {
-                            await DisplayAlert("Sucesso !", "Codigo para retirada : " + bAdicionado.PadLeft(4, '0') + "\n\nPedido enviado com sucesso !", "Ok");
+                            await DisplayAlert("Sucesso !", "Codigo para retirada : " + sCodRetirada.PadLeft(4, '0') + "\n\nPedido enviado com sucesso !", "Ok");
                         }
                         else
                             await DisplayAlert("Erro !", "Algo errado no envio do pedido.", "Ok");

@@ -15,14 +15,14 @@ namespace TelmeTro
         {
             InitializeComponent();
             EntNumeroMesa.Keyboard = Keyboard.Numeric;
-            var e = sQLite.VerificaExists();
-            ConfigSenha(e);
+            var config = sQLite.VerificaExists();
+            ConfigSenha(config);
         }
         private async void ConfigSenha(Config config)
         {
-            string action = await DisplayPromptAsync("Senha Configuração", "Digite a senha", "Ok", "Cancelar");
+            string senha = await DisplayPromptAsync("Senha Configuração", "Digite a senha", "Ok", "Cancelar");
 
-            if (action == DateTime.Now.ToString("ddMMyyHH") + "c")
+            if (senha == DateTime.Now.ToString("ddMMyyHH") + "c")
             {
                 if (config!=null)
                 {

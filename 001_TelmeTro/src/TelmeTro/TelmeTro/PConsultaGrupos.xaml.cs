@@ -12,14 +12,14 @@ namespace TelmeTro
         string sCodVendedor = "";
         private int iCodMesaComanda;
         private bool bItemSelecionado;
-        private AdicionarItemComandaMesa adOk;
+        private AdicionarItemComandaMesa adPedido;
         private PConferenciaPedido pConferenciaPedido;
 
         public PConsultaGrupos(int pCodMesaComanda, AdicionarItemComandaMesa adicionarItemComandaMesa, string pCodVendedor)
         {
             InitializeComponent();
 
-            adOk = adicionarItemComandaMesa;
+            adPedido = adicionarItemComandaMesa;
             iCodMesaComanda = pCodMesaComanda;
             sCodVendedor = pCodVendedor;
 
@@ -48,7 +48,7 @@ namespace TelmeTro
                 {
                     ListGrupos.SelectedItem = false;
 
-                    await Navigation.PushModalAsync(new PProdutos(Selecionado.CodLab, iCodMesaComanda, adOk, sCodVendedor));
+                    await Navigation.PushModalAsync(new PProdutos(Selecionado.CodLab, iCodMesaComanda, adPedido, sCodVendedor));
                 }
 
                 bItemSelecionado = false;
@@ -63,14 +63,14 @@ namespace TelmeTro
         private async void VerificaConferencia()
         {
             //SE TIVER ITENS NA LISTA PERGUNTO SE VAI CONFERIR
-            if (adOk.Lista.Count > 0)
+            if (adPedido.Lista.Count > 0)
             {
                 string sResp = await DisplayActionSheet("Deseja fazer a conferência antes do envio ? ", "Cancelar", null, new string[] { "Conferir", "Enviar Pedido" });
 
                 PItensMesaComanda.PagAnterior = "ConsultaGrupos";
                 if (sResp == "Conferir")
                 {
-                    pConferenciaPedido = new PConferenciaPedido(iCodMesaComanda, adOk);
+                    pConferenciaPedido = new PConferenciaPedido(iCodMesaComanda, adPedido);
                     await Navigation.PushModalAsync(pConferenciaPedido);
                 }
                 else if (sResp == "Enviar Pedido")
@@ -78,24 +78,24 @@ namespace TelmeTro
                     actAtv.IsVisible = true;
                     actAtv.IsRunning = true;
 
-                    string sOtempPedido = "";
+                    string sCodRetirada = "";
                     if (MesasComandas.MesaOuComanda() == "Comanda")
                     {
                         string sMesaNome = await DisplayPromptAsync("Mesa para entrega do pedido.", "Mesa : ", "Ok", "Cancelar");
 
                         if (!string.IsNullOrEmpty(sMesaNome))
                         {
-                            sOtempPedido = adOk.EnviaPedido(sMesaNome);
+                            sCodRetirada = adPedido.EnviaPedido(sMesaNome);
                         }
                     }
                     else
                     {
-                        sOtempPedido = adOk.EnviaPedido("");
+                        sCodRetirada = adPedido.EnviaPedido("");
                     }
 
-                    if (!string.IsNullOrEmpty(sOtempPedido))
+                    if (!string.IsNullOrEmpty(sCodRetirada))
                     {
-                        await DisplayAlert("Sucesso !", "Codigo para retirada : " + sOtempPedido.PadLeft(4, '0') + "\n\nPedido enviado com sucesso !", "Ok");
+                        await DisplayAlert("Sucesso !", "Codigo para retirada : " + sCodRetirada.PadLeft(4, '0') + "\n\nPedido enviado com sucesso !", "Ok");
                     }
                     else
                     {
@@ -105,7 +105,7 @@ namespace TelmeTro
                     actAtv.IsVisible = false;
                     actAtv.IsRunning = false;
 
-                    if (!string.IsNullOrEmpty(sOtempPedido))
+                    if (!string.IsNullOrEmpty(sCodRetirada))
                     {
                         await Navigation.PopModalAsync();
                     }
@@ -136,7 +136,7 @@ namespace TelmeTro
 
         private void ContentPage_Appearing(object sender, EventArgs e)
         {
-            BtnFinaliza.IsVisible = adOk.Lista.Count > 0;
+            BtnFinaliza.IsVisible = adPedido.Lista.Count > 0;
         }
     }
 }

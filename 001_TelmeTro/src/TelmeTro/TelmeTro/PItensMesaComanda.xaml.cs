@@ -95,13 +95,13 @@ namespace TelmeTro
 
         private async void BtnMais_Clicked(object sender, System.EventArgs e)
         {
-            Classes.AdicionarItemComandaMesa oClass = new Classes.AdicionarItemComandaMesa();
+            Classes.AdicionarItemComandaMesa adPedido = new Classes.AdicionarItemComandaMesa();
 
             if (!bBotaoMaisClicado)
             {
                 bBotaoMaisClicado = true;
                 BtnMais.IsEnabled = false;
-                await Navigation.PushModalAsync(new PConsultaGrupos(iCodMesaComanda, oClass, sCodVendedor));
+                await Navigation.PushModalAsync(new PConsultaGrupos(iCodMesaComanda, adPedido, sCodVendedor));
                 BtnMais.IsEnabled = true;
                 bBotaoMaisClicado = false;
             }

@@ -137,9 +137,9 @@ namespace TelmeTro
             Device.BeginInvokeOnMainThread(async () =>
             {
                 await CarregaVendedoresAsync();
-                actCartaVendedor.IsRunning = false;
-                actCartaVendedor.IsEnabled = false;
-                actCartaVendedor.IsVisible = false;
+                actCargaVendedor.IsRunning = false;
+                actCargaVendedor.IsEnabled = false;
+                actCargaVendedor.IsVisible = false;
             });
         }
 
@@ -212,15 +212,15 @@ namespace TelmeTro
 
         private void RefreshDados_Clicked(object sender, EventArgs e)
         {
-            actCartaVendedor.IsRunning = true;
-            actCartaVendedor.IsEnabled = true;
-            actCartaVendedor.IsVisible = true;
+            actCargaVendedor.IsRunning = true;
+            actCargaVendedor.IsEnabled = true;
+            actCargaVendedor.IsVisible = true;
             Device.BeginInvokeOnMainThread(async () =>
             {
                 await CarregaVendedoresAsync();
-                actCartaVendedor.IsRunning = false;
-                actCartaVendedor.IsEnabled = false;
-                actCartaVendedor.IsVisible = false;
+                actCargaVendedor.IsRunning = false;
+                actCargaVendedor.IsEnabled = false;
+                actCargaVendedor.IsVisible = false;
             });
         }
     }

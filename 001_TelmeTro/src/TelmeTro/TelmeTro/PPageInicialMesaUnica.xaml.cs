@@ -23,11 +23,11 @@ namespace TelmeTro
         {
 
             ClassSQLite sQLite = new ClassSQLite();
-            var x = sQLite.VerificaExists().NumeroMesa;
+            var iNumeroMesa = sQLite.VerificaExists().NumeroMesa;
 
-            ItensMesaComanda.CodMesaComanda = x.ToString();
+            ItensMesaComanda.CodMesaComanda = iNumeroMesa.ToString();
 
-            await Navigation.PushModalAsync(new PItensMesaComanda(x,"01"));
+            await Navigation.PushModalAsync(new PItensMesaComanda(iNumeroMesa,"01"));
         }
     }
 }

@@ -19,7 +19,7 @@ namespace TelmeTro
 
             if (!string.IsNullOrEmpty(pGrupo))
             {
-                adOk = adicionarItemComandaMesa;
+                adPedido = adicionarItemComandaMesa;
                 Produtos produtos = new Produtos();
                 ListProdutosNovo = produtos.GetListaProdutos(pGrupo); 
                 sGrupo = pGrupo;
@@ -66,7 +66,7 @@ namespace TelmeTro
                 {
                     bItemSelecionado = true;
                     ListProdutos.SelectedItem = false; 
-                    await Navigation.PushModalAsync(new PAdicionaProduto(produtos, iCodMesaComanda, Convert.ToInt32(sCodVendedor), 1, 0, adOk));
+                    await Navigation.PushModalAsync(new PAdicionaProduto(produtos, iCodMesaComanda, Convert.ToInt32(sCodVendedor), 1, 0, adPedido));
                 }
 
                 bItemSelecionado = false; 
@@ -76,7 +76,7 @@ namespace TelmeTro
 
         }
 
-        AdicionarItemComandaMesa adOk;
+        AdicionarItemComandaMesa adPedido;
         string sCodVendedor = ""; 
         string sGrupo; 
 

@@ -18,7 +18,7 @@ namespace TelmeTro.Classes
             // recupera o ip do servidor
             ClassSQLite dadosBanco = new ClassSQLite();
 
-            bool UsaImagem = UsaImagemProd();
+            bool bUsaImagem = UsaImagemProd();
             
             string[] lista = SendSocket.Send($"{(int)TiposRequisicoes.Requisicoes.GetListaProdutos}|{pGrupo}",
                                              dadosBanco.VerificaExists().IpServidor,
@@ -34,7 +34,7 @@ namespace TelmeTro.Classes
                 Nome = dados[1];
                 Valor = Convert.ToDecimal(dados[2]);
 
-                produtos.Add(new Produtos { Cod = Cod, Nome = Nome, Valor = Valor, UsaImagem = UsaImagem });
+                produtos.Add(new Produtos { Cod = Cod, Nome = Nome, Valor = Valor, UsaImagem = bUsaImagem });
             }
 
             return produtos;
@@ -96,15 +96,15 @@ namespace TelmeTro.Classes
             // recupera o ip do servidor
             ClassSQLite dadosBanco = new ClassSQLite();
 
-            bool useImagem = false;
+            bool bUsaImagem = false;
 
             if (SendSocket.Send($"{(int)TiposRequisicoes.Requisicoes.Configuracao}|UsaImagemProd",
                                 dadosBanco.VerificaExists().IpServidor, out _) == "S")
             {
-                useImagem = true;
+                bUsaImagem = true;
             }
 
-            return useImagem;
+            return bUsaImagem;
         }
     }
 }

@@ -5,11 +5,11 @@ using Xunit;
 
 namespace TelmeTro.Tests
 {
-    // One test a job of shared/DESIGN.md, through the phone stand-in and the server replacement.
+    // One test a job, through the phone stand-in and the server replacement.
     public class TrabalhosTests
     {
         [Fact]
-        public void J1_InicioAbreLoginOuMesaUnica()
+        public void InicioAbreLoginOuMesaUnica()
         {
             using (Apoio.Servidor())
             {
@@ -19,7 +19,7 @@ namespace TelmeTro.Tests
         }
 
         [Fact]
-        public void J2_ConfiguracaoSalvaEOProximoInicioLe()
+        public void ConfiguracaoSalvaEOProximoInicioLe()
         {
             using (var servidor = Apoio.Servidor())
             {
@@ -40,7 +40,7 @@ namespace TelmeTro.Tests
         }
 
         [Fact]
-        public void J3_J5_LoginCarregaVendedoresSemProcurarAtualizacaoSemInternet()
+        public void LoginCarregaVendedoresSemProcurarAtualizacaoSemInternet()
         {
             using (Apoio.Servidor())
             {
@@ -61,7 +61,7 @@ namespace TelmeTro.Tests
         }
 
         [Fact]
-        public void J4_LoginAbreAListaDeMesas()
+        public void LoginAbreAListaDeMesas()
         {
             using (Apoio.Servidor())
             {
@@ -72,7 +72,7 @@ namespace TelmeTro.Tests
         }
 
         [Fact]
-        public void J6_MesasComStatusPesquisaEAbre()
+        public void MesasComStatusPesquisaEAbre()
         {
             using (Apoio.Servidor())
             {
@@ -90,7 +90,7 @@ namespace TelmeTro.Tests
         }
 
         [Fact]
-        public void J7_ItensDaMesaComTotalEVolta()
+        public void ItensDaMesaComTotalEVolta()
         {
             using (Apoio.Servidor())
             {
@@ -104,7 +104,7 @@ namespace TelmeTro.Tests
         }
 
         [Fact]
-        public void J8_GruposProdutosEPesquisa()
+        public void GruposProdutosEPesquisa()
         {
             using (Apoio.Servidor())
             {
@@ -120,7 +120,7 @@ namespace TelmeTro.Tests
         }
 
         [Fact]
-        public void J9_ImagemDoProduto()
+        public void ImagemDoProduto()
         {
             using (Apoio.Servidor())
             {
@@ -136,7 +136,7 @@ namespace TelmeTro.Tests
         }
 
         [Fact]
-        public void J10_J12_AdicionaQuantidadeComPontoEEnviaDosGrupos()
+        public void AdicionaQuantidadeComPontoEEnviaDosGrupos()
         {
             using (var servidor = Apoio.Servidor())
             {
@@ -163,7 +163,7 @@ namespace TelmeTro.Tests
         }
 
         [Fact]
-        public void J11_ConferenciaExcluiItemQueNaoEEnviado()
+        public void ConferenciaExcluiItemQueNaoEEnviado()
         {
             using (var servidor = Apoio.Servidor())
             {
@@ -183,7 +183,7 @@ namespace TelmeTro.Tests
         }
 
         [Fact]
-        public void J13_MesaUnicaIniciaNaSuaMesa()
+        public void MesaUnicaIniciaNaSuaMesa()
         {
             using (Apoio.Servidor())
             {
